@@ -3,7 +3,6 @@ using Microsoft.MixedReality.Toolkit.UI;
 using Cysharp.Threading.Tasks;
 using DltFramework;
 using System;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VallezaFramework;
+using DltFramework;
 using DG.Tweening;
 using Microsoft.MixedReality.Toolkit.UI;
 using Microsoft.MixedReality.Toolkit.UI.BoundsControl;
@@ -268,9 +268,9 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         if (currentDeviceAssemblyEntity != null && !string.IsNullOrEmpty(currentDeviceAssemblyEntity.deviceEntityName))
         {
             //取消交互
-            GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver.OnRelease.RemoveListener(DeviceAssemblyRelease);
-            GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOn.RemoveListener(DeviceAssemblyEnter);
-            GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOff.RemoveListener(DeviceAssemblyExit);
+            ((InteractableOnPressReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(DeviceAssemblyRelease);
+            ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOn.RemoveListener(DeviceAssemblyEnter);
+            ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOff.RemoveListener(DeviceAssemblyExit);
         }
 
         currentDeviceAssemblyEntity = null;
@@ -301,9 +301,9 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         DisplayEntity(true, currentDeviceAssemblyEntity.targetEntity);
 
         //添加交互
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver.OnRelease.AddListener(DeviceAssemblyRelease);
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOn.AddListener(DeviceAssemblyEnter);
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOff.AddListener(DeviceAssemblyExit);
+        ((InteractableOnPressReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver).OnRelease.AddListener(DeviceAssemblyRelease);
+        ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOn.AddListener(DeviceAssemblyEnter);
+        ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOff.AddListener(DeviceAssemblyExit);
     }
 
     private void DeviceAssemblyRelease()
@@ -327,9 +327,9 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         }
 
         //取消交互
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver.OnRelease.RemoveListener(DeviceAssemblyRelease);
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOn.RemoveListener(DeviceAssemblyEnter);
-        GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver.OnFocusOff.RemoveListener(DeviceAssemblyExit);
+        ((InteractableOnPressReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(DeviceAssemblyRelease);
+        ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOn.RemoveListener(DeviceAssemblyEnter);
+        ((InteractableOnFocusReceiver)GetEntity<Interactable>(currentDeviceAssemblyEntity.deviceEntityName).InteractableEvents[1].Receiver).OnFocusOff.RemoveListener(DeviceAssemblyExit);
 
         //设置零件位置信息
         GetEntity<EntityItem>(currentDeviceAssemblyEntity.deviceEntityName).transform.localPosition = currentDeviceAssemblyEntity.targetPosition;

@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using VallezaFramework;
+using DltFramework;
 using Microsoft.MixedReality.Toolkit.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,10 +29,10 @@ public class SkipStructuralCognition : BaseWindow
     public override void Init()
     {
         //确认回到选择评估界面
-        _sureInteractable.InteractableEvents[0].Receiver.OnFocusOn.AddListener(OnSureEnter);
-        _sureInteractable.InteractableEvents[0].Receiver.OnFocusOff.AddListener(OnSureExit);
-        _sureInteractable.InteractableEvents[1].Receiver.OnPress.AddListener(OnSurePressed);
-        _sureInteractable.InteractableEvents[1].Receiver.OnRelease.AddListener(OnSureRelease);
+        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOn.AddListener(OnSureEnter);
+        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOff.AddListener(OnSureExit);
+        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnPress.AddListener(OnSurePressed);
+        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnRelease.AddListener(OnSureRelease);
 
         // Both Interactable and PressableButtonHoloLens2 events route to the same handlers, so a
         // single press can play the sound twice.
@@ -40,10 +40,10 @@ public class SkipStructuralCognition : BaseWindow
         _surePressableButtonHoloLens2.ButtonReleased.AddListener(OnSureRelease);
 
 
-        _cancelInteractable.InteractableEvents[0].Receiver.OnFocusOn.AddListener(OnCancelEnter);
-        _cancelInteractable.InteractableEvents[0].Receiver.OnFocusOff.AddListener(OnCancelExit);
-        _cancelInteractable.InteractableEvents[1].Receiver.OnPress.AddListener(OnCancelPressed);
-        _cancelInteractable.InteractableEvents[1].Receiver.OnRelease.AddListener(OnCancelRelease);
+        ((InteractableOnFocusReceiver)_cancelInteractable.InteractableEvents[0].Receiver).OnFocusOn.AddListener(OnCancelEnter);
+        ((InteractableOnFocusReceiver)_cancelInteractable.InteractableEvents[0].Receiver).OnFocusOff.AddListener(OnCancelExit);
+        ((InteractableOnPressReceiver)_cancelInteractable.InteractableEvents[1].Receiver).OnPress.AddListener(OnCancelPressed);
+        ((InteractableOnPressReceiver)_cancelInteractable.InteractableEvents[1].Receiver).OnRelease.AddListener(OnCancelRelease);
 
         _cancelPressableButtonHoloLens2.ButtonPressed.AddListener(OnCancelPressed);
         _cancelPressableButtonHoloLens2.ButtonReleased.AddListener(OnCancelRelease);
@@ -156,19 +156,19 @@ public class SkipStructuralCognition : BaseWindow
         ListenerFrameComponent.Instance.assessmentModeDeviceAssemblySceneComponent.AssemblyRestoreRotate();
         base.OnViewHide();
 
-        _sureInteractable.InteractableEvents[0].Receiver.OnFocusOn.RemoveListener(OnSureEnter);
-        _sureInteractable.InteractableEvents[0].Receiver.OnFocusOff.RemoveListener(OnSureExit);
-        _sureInteractable.InteractableEvents[1].Receiver.OnPress.RemoveListener(OnSurePressed);
-        _sureInteractable.InteractableEvents[1].Receiver.OnRelease.RemoveListener(OnSureRelease);
+        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOn.RemoveListener(OnSureEnter);
+        ((InteractableOnFocusReceiver)_sureInteractable.InteractableEvents[0].Receiver).OnFocusOff.RemoveListener(OnSureExit);
+        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnPress.RemoveListener(OnSurePressed);
+        ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnRelease.RemoveListener(OnSureRelease);
 
         _surePressableButtonHoloLens2.ButtonPressed.RemoveListener(OnSurePressed);
         _surePressableButtonHoloLens2.ButtonReleased.RemoveListener(OnSureRelease);
 
 
-        _cancelInteractable.InteractableEvents[0].Receiver.OnFocusOn.RemoveListener(OnCancelEnter);
-        _cancelInteractable.InteractableEvents[0].Receiver.OnFocusOff.RemoveListener(OnCancelExit);
-        _cancelInteractable.InteractableEvents[1].Receiver.OnPress.RemoveListener(OnCancelPressed);
-        _cancelInteractable.InteractableEvents[1].Receiver.OnRelease.RemoveListener(OnCancelRelease);
+        ((InteractableOnFocusReceiver)_cancelInteractable.InteractableEvents[0].Receiver).OnFocusOn.RemoveListener(OnCancelEnter);
+        ((InteractableOnFocusReceiver)_cancelInteractable.InteractableEvents[0].Receiver).OnFocusOff.RemoveListener(OnCancelExit);
+        ((InteractableOnPressReceiver)_cancelInteractable.InteractableEvents[1].Receiver).OnPress.RemoveListener(OnCancelPressed);
+        ((InteractableOnPressReceiver)_cancelInteractable.InteractableEvents[1].Receiver).OnRelease.RemoveListener(OnCancelRelease);
 
         _cancelPressableButtonHoloLens2.ButtonPressed.RemoveListener(OnCancelPressed);
         _cancelPressableButtonHoloLens2.ButtonReleased.RemoveListener(OnCancelRelease);
