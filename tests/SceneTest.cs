@@ -1,0 +1,18 @@
+using DltFramework;
+using Xunit;
+
+// The scene is one static world, as in Unity: tests run one at a time, each on a fresh scene.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds and starts a fresh scene for each test, as the example does.
+/// </summary>
+public abstract class SceneTest
+{
+    protected readonly GameRoot root = TrainingScene.Build();
+
+    protected SceneTest()
+    {
+        root.Start();
+    }
+}

@@ -1,0 +1,64 @@
+using System.Linq;
+using System.Threading.Tasks;
+using DltFramework;
+using Xunit;
+using static TrainingScene;
+
+public class SkipStructuralCognitionTests : SceneTest
+{
+    public SkipStructuralCognitionTests()
+    {
+        root.GetComponent<AssessmentModeDeviceAssemblySceneComponent>().SetDataByEntityName();
+        BaseWindow.ShowView(typeof(StructuralCognition));
+        // The view's Skip handler hides its Return and Skip buttons and opens the dialog.
+        Get("StructuralCognition/Return").SetActive(false);
+        Get("StructuralCognition/Skip").SetActive(false);
+        BaseWindow.ShowView(typeof(SkipStructuralCognition));
+    }
+
+    [Fact]
+    public async Task SureStopsStructureLearningAndStartsTheAssessmentRound()
+    {
+        await Click("SkipStructuralCognition/Sure");
+
+        Assert.Equal("AssessmentModeDeviceAssembly", ShownWindows());
+        Assert.False(Parts.Any(part => Shown(part + "ToolTip")));
+        var practice = root.GetComponent<PracticeModeDeviceAssemblySceneComponent>();
+        Assert.All(Parts, part => Assert.True(Unlocked(part)));
+        Assert.Equal(practice.scatterPositionList[0], Get("Base").transform.localPosition);
+    }
+
+    [Fact]
+    public async Task CancelClosesTheDialogAndBringsBackReturnAndSkip()
+    {
+        await Click("SkipStructuralCognition/Cancel");
+
+        Assert.Equal("StructuralCognition", ShownWindows());
+        foreach (string key in new[] { "Return", "ReturnNoSelect", "Skip", "SkipNoSelect" })
+        {
+            Assert.True(Shown("StructuralCognition/" + key));
+        }
+
+        Assert.True(Shown("BaseToolTip"));
+    }
+
+    [Fact]
+    public async Task ButtonsAnswerGazeIgnoreAReleaseWithoutFocusAndGoQuietWhenHidden()
+    {
+        foreach (string button in new[] { "Sure", "Cancel" })
+        {
+            Gaze("SkipStructuralCognition/" + button, true);
+            Assert.True(Shown("SkipStructuralCognition/" + button + "Select"));
+            Assert.False(Shown("SkipStructuralCognition/" + button + "NoSelect"));
+            Gaze("SkipStructuralCognition/" + button, false);
+            Assert.False(Shown("SkipStructuralCognition/" + button + "Select"));
+            Assert.True(Shown("SkipStructuralCognition/" + button + "NoSelect"));
+            await Click("SkipStructuralCognition/" + button, lookAwayBeforeRelease: true);
+        }
+
+        Assert.Equal("StructuralCognition, SkipStructuralCognition", ShownWindows());
+        BaseWindow.HideView(typeof(SkipStructuralCognition));
+        Gaze("SkipStructuralCognition/Sure", true);
+        Assert.False(Shown("SkipStructuralCognition/SureSelect"));
+    }
+}
