@@ -168,6 +168,12 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         foreach (var item in deviceEntityNameList)
         {
             DisplayEntity(false, item.targetEntity);
+            // Drops the release listener of every part not snapped, so a reopened round does not
+            // score a release twice.
+            if (onClickAcitons.TryGetValue(item.deviceEntityName, out Action onClick))
+            {
+                ((InteractableOnPressReceiver)GetEntity<Interactable>(item.deviceEntityName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(onClick.Invoke);
+            }
         }
     }
 

@@ -163,4 +163,17 @@ public class AssessmentTests : SceneTest
         Gaze("AssessmentModeDeviceAssembly/ShowScore", true);
         Assert.False(Shown("AssessmentModeDeviceAssembly/ShowScoreSelect"));
     }
+
+    [Fact]
+    public void AReopenedRoundScoresEachReleaseOnce()
+    {
+        BaseWindow.ShowView(typeof(AssessmentModeDeviceAssembly));
+        BaseWindow.HideView(typeof(AssessmentModeDeviceAssembly));
+        BaseWindow.ShowView(typeof(AssessmentModeDeviceAssembly));
+
+        Release("Base", OffTarget("Base", 0.05f));
+
+        Assert.Equal(25, Scores()[0]);
+        Assert.Equal(1, assessment.currentDeviceAssemblyIndex);
+    }
 }
