@@ -105,12 +105,8 @@ public class AssessmentTests : SceneTest
     {
         BaseWindow.ShowView(typeof(AssessmentModeDeviceAssembly));
 
-        Gaze("AssessmentModeDeviceAssembly/Return", true);
-        Assert.True(Shown("AssessmentModeDeviceAssembly/ReturnSelect"));
-        Assert.False(Shown("AssessmentModeDeviceAssembly/ReturnNoSelect"));
-        Gaze("AssessmentModeDeviceAssembly/Return", false);
-        Assert.False(Shown("AssessmentModeDeviceAssembly/ReturnSelect"));
-        Assert.True(Shown("AssessmentModeDeviceAssembly/ReturnNoSelect"));
+        AssertAnswersGaze("AssessmentModeDeviceAssembly/Return");
+        AssertAnswersGaze("AssessmentModeDeviceAssembly/ShowScore");
 
         await Touch("AssessmentModeDeviceAssembly/ShowScore");
         Assert.True(Get<AudioSource>("ButtonPressAudio").isPlaying);

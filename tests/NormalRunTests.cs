@@ -27,15 +27,9 @@ public class NormalRunTests : SceneTest
     {
         Assert.True(Shown("TypeOfModelA"));
         Assert.False(Shown("TypeOfModelB"));
-        foreach (string button in new[] { "Return", "Open", "Close" })
-        {
-            Gaze("NormalRun/" + button, true);
-            Assert.True(Shown("NormalRun/" + button + "Select"));
-            Assert.False(Shown("NormalRun/" + button + "NoSelect"));
-            Gaze("NormalRun/" + button, false);
-            Assert.False(Shown("NormalRun/" + button + "Select"));
-            Assert.True(Shown("NormalRun/" + button + "NoSelect"));
-        }
+        AssertAnswersGaze("NormalRun/Return");
+        AssertAnswersGaze("NormalRun/Open");
+        AssertAnswersGaze("NormalRun/Close");
     }
 
     [Fact]

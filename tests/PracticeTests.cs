@@ -110,10 +110,10 @@ public class PracticeTests : SceneTest
                 Release(part, OffTarget(part, 0.05f));
             }
 
-            Assert.Empty(Parts.Where(Unlocked));
+            Assert.DoesNotContain(Parts, Unlocked);
             Assert.Contains("组装设备序列越界", errors.ToString());
             listener.SetDeviceAssembly(-1);
-            Assert.Empty(Parts.Where(Unlocked));
+            Assert.DoesNotContain(Parts, Unlocked);
         }
         finally
         {

@@ -15,4 +15,15 @@ public abstract class SceneTest
     {
         root.Start();
     }
+
+    /// <summary>Gaze on a window button shows its selected image, gaze off its unselected one.</summary>
+    protected static void AssertAnswersGaze(string button)
+    {
+        TrainingScene.Gaze(button, true);
+        Assert.True(TrainingScene.Shown(button + "Select"));
+        Assert.False(TrainingScene.Shown(button + "NoSelect"));
+        TrainingScene.Gaze(button, false);
+        Assert.False(TrainingScene.Shown(button + "Select"));
+        Assert.True(TrainingScene.Shown(button + "NoSelect"));
+    }
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading.Tasks;
 using DltFramework;
 using Xunit;
@@ -22,7 +21,7 @@ public class SkipStructuralCognitionTests : SceneTest
         await Click("SkipStructuralCognition/Sure");
 
         Assert.Equal("AssessmentModeDeviceAssembly", ShownWindows());
-        Assert.False(Parts.Any(part => Shown(part + "ToolTip")));
+        Assert.DoesNotContain(Parts, part => Shown(part + "ToolTip"));
         var practice = root.GetComponent<PracticeModeDeviceAssemblySceneComponent>();
         Assert.All(Parts, part => Assert.True(Unlocked(part)));
         Assert.Equal(practice.scatterPositionList[0], Get("Base").transform.localPosition);
@@ -47,12 +46,7 @@ public class SkipStructuralCognitionTests : SceneTest
     {
         foreach (string button in new[] { "Sure", "Cancel" })
         {
-            Gaze("SkipStructuralCognition/" + button, true);
-            Assert.True(Shown("SkipStructuralCognition/" + button + "Select"));
-            Assert.False(Shown("SkipStructuralCognition/" + button + "NoSelect"));
-            Gaze("SkipStructuralCognition/" + button, false);
-            Assert.False(Shown("SkipStructuralCognition/" + button + "Select"));
-            Assert.True(Shown("SkipStructuralCognition/" + button + "NoSelect"));
+            AssertAnswersGaze("SkipStructuralCognition/" + button);
             await Click("SkipStructuralCognition/" + button, lookAwayBeforeRelease: true);
         }
 

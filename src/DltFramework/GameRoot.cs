@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace DltFramework
@@ -13,14 +14,9 @@ namespace DltFramework
             ListenerFrameComponent.Instance = new ListenerFrameComponent();
             SceneComponent[] sceneComponents = GetComponentsInChildren<SceneComponent>(true);
             BaseWindow[] windows = GetComponentsInChildren<BaseWindow>(true);
-            foreach (MonoBehaviour component in sceneComponents)
+            foreach (MonoBehaviour component in sceneComponents.Concat<MonoBehaviour>(windows))
             {
                 ListenerFrameComponent.Instance.Register(component);
-            }
-
-            foreach (MonoBehaviour window in windows)
-            {
-                ListenerFrameComponent.Instance.Register(window);
             }
 
             foreach (SceneComponent sceneComponent in sceneComponents)
