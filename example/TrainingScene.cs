@@ -131,13 +131,18 @@ public static class TrainingScene
         interactable.SetPress(false);
     });
 
-    /// <summary>Presses and releases a window button with a finger, and waits for its handlers.</summary>
+    /// <summary>
+    /// Presses and releases a window button with a finger, which the button also hands on to its
+    /// Interactable as a press, and waits for its handlers.
+    /// </summary>
     public static Task Touch(string button) => Play(() =>
     {
         PressableButtonHoloLens2 pressable = Get<PressableButtonHoloLens2>(button);
         pressable.IsTouching = true;
         pressable.ButtonPressed.Invoke();
+        Get<Interactable>(button).SetPress(true);
         pressable.ButtonReleased.Invoke();
+        Get<Interactable>(button).SetPress(false);
         pressable.IsTouching = false;
     });
 

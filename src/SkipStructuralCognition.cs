@@ -18,12 +18,14 @@ public class SkipStructuralCognition : BaseWindow
     private PressableButtonHoloLens2 _surePressableButtonHoloLens2;
     private Image _sureNoSelect;
     private Image _sureSelect;
+    private bool _sureReleasing;
     private GameObject _cancel;
 
     private Interactable _cancelInteractable;
     private PressableButtonHoloLens2 _cancelPressableButtonHoloLens2;
     private Image _cancelNoSelect;
     private Image _cancelSelect;
+    private bool _cancelReleasing;
 
 
     public override void Init()
@@ -35,7 +37,7 @@ public class SkipStructuralCognition : BaseWindow
         ((InteractableOnPressReceiver)_sureInteractable.InteractableEvents[1].Receiver).OnRelease.AddListener(OnSureRelease);
 
         // Both Interactable and PressableButtonHoloLens2 events route to the same handlers, so a
-        // single press can play the sound twice.
+        // single press can play the sound twice; the release handlers act on the first release only.
         _surePressableButtonHoloLens2.ButtonPressed.AddListener(OnSurePressed);
         _surePressableButtonHoloLens2.ButtonReleased.AddListener(OnSureRelease);
 
@@ -90,16 +92,18 @@ public class SkipStructuralCognition : BaseWindow
     private async void OnSureRelease()
     {
         // Ignores a release that happens after the pointer has left and the finger is no longer
-        // touching, so dragging off the button cancels it.
-        if (!_sureInteractable.HasFocus && !_surePressableButtonHoloLens2.IsTouching)
+        // touching, so dragging off the button cancels it, and the second release of one press.
+        if (_sureReleasing || (!_sureInteractable.HasFocus && !_surePressableButtonHoloLens2.IsTouching))
         {
             return;
         }
 
+        _sureReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
         // Waits about 245 ms so the unpress sound and animation are heard before the window
         // closes.
         await UniTask.Delay(245);
+        _sureReleasing = false;
         HideThisView();
         ListenerFrameComponent.Instance.structuralCognition.StopStructuralCognition();
         // Called here and again from OnViewHide through HideThisView, so AssemblyRestoreRotate
@@ -126,14 +130,16 @@ public class SkipStructuralCognition : BaseWindow
 
     private async void OnCancelRelease()
     {
-        if (!_cancelInteractable.HasFocus && !_cancelPressableButtonHoloLens2.IsTouching)
+        if (_cancelReleasing || (!_cancelInteractable.HasFocus && !_cancelPressableButtonHoloLens2.IsTouching))
         {
             return;
         }
 
+        _cancelReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
 
         await UniTask.Delay(245);
+        _cancelReleasing = false;
 
         HideThisView();
         // Cancel only closes this dialog and brings back the return and skip buttons of the

@@ -28,6 +28,15 @@ public class SkipStructuralCognitionTests : SceneTest
     }
 
     [Fact]
+    public async Task AFingerOnSureStartsTheRoundOnce()
+    {
+        await Touch("SkipStructuralCognition/Sure");
+
+        Release("Base", OffTarget("Base", 0.05f));
+        Assert.Equal(25, ListenerFrameComponent.Instance.assessmentModeDeviceAssemblySceneComponent.GetAssemblyScore()[0]);
+    }
+
+    [Fact]
     public async Task CancelClosesTheDialogAndBringsBackReturnAndSkip()
     {
         await Click("SkipStructuralCognition/Cancel");
