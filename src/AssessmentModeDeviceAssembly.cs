@@ -24,6 +24,8 @@ public class AssessmentModeDeviceAssembly : BaseWindow
     private GameObject _showScore;
     private Interactable _showScoreInteractable;
     private PressableButtonHoloLens2 _showScorePressableButtonHoloLens2;
+    private bool _returnReleasing;
+    private bool _showScoreReleasing;
 
     public override void Init()
     {
@@ -36,7 +38,8 @@ public class AssessmentModeDeviceAssembly : BaseWindow
         ((InteractableOnPressReceiver)_returnInteractable.InteractableEvents[1].Receiver).OnPress.AddListener(OnReturnPressed);
         ((InteractableOnPressReceiver)_returnInteractable.InteractableEvents[1].Receiver).OnRelease.AddListener(OnReturnRelease);
         // Both the Interactable press receiver and the HoloLens2 pressable button call the same
-        // handlers, so one physical press can play the press sound twice and queue two releases.
+        // handlers, so one physical press can play the press sound twice and queue two releases,
+        // of which the release handlers act on the first only.
         _returnPressableButtonHoloLens2.ButtonPressed.AddListener(OnReturnPressed);
         _returnPressableButtonHoloLens2.ButtonReleased.AddListener(OnReturnRelease);
 
@@ -110,15 +113,17 @@ public class AssessmentModeDeviceAssembly : BaseWindow
     {
         // A release counts only if the pointer still has focus or a finger still touches; dragging
         // off the button cancels the action.
-        if (_returnInteractable.HasFocus == false && !_returnPressableButtonHoloLens2.IsTouching)
+        if (_returnReleasing || (_returnInteractable.HasFocus == false && !_returnPressableButtonHoloLens2.IsTouching))
         {
             return;
         }
 
+        _returnReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
 
         // 245 ms lets the unpress sound and button animation finish before the window changes.
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
+        _returnReleasing = false;
 
         //返回
         HideReturnAndSubmitScore();
@@ -145,15 +150,17 @@ public class AssessmentModeDeviceAssembly : BaseWindow
 
     private async void OnShowScoreRelease()
     {
-        if (_showScoreInteractable.HasFocus == false && !_showScorePressableButtonHoloLens2.IsTouching)
+        if (_showScoreReleasing || (_showScoreInteractable.HasFocus == false && !_showScorePressableButtonHoloLens2.IsTouching))
         {
             return;
         }
 
+        _showScoreReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
 
         // Same 245 ms pause as Return so both buttons feel alike.
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
+        _showScoreReleasing = false;
 
         //提交成绩
         HideReturnAndSubmitScore();

@@ -36,6 +36,10 @@ public class NormalRun : BaseWindow
     private bool steamSelected;
     private bool refluxSelected;
 
+    private bool _returnReleasing;
+    private bool _openReleasing;
+    private bool _closeReleasing;
+
     /// <summary>
     /// Listeners added here are removed in OnViewHide with the same delegates, so every handler
     /// added here needs a matching removal there.
@@ -51,7 +55,8 @@ public class NormalRun : BaseWindow
         ((InteractableOnPressReceiver)_returnInteractable.InteractableEvents[1].Receiver).OnRelease
             .AddListener(OnReturnRelease);
         // Both the Interactable receivers and the HoloLens 2 pressable button raise press and
-        // release, so one physical press can reach the handlers twice.
+        // release, so one physical press can reach the handlers twice; the release handlers act on
+        // the first release only.
         _returnPressableButtonHoloLens2.ButtonPressed.AddListener(OnReturnPressed);
         _returnPressableButtonHoloLens2.ButtonReleased.AddListener(OnReturnRelease);
 
@@ -112,12 +117,14 @@ public class NormalRun : BaseWindow
     private async void OnReturnRelease()
     {
         // A release with neither gaze focus nor a finger touching counts as a cancelled press and
-        // does nothing.
-        if (!_returnInteractable.HasFocus && !_returnPressableButtonHoloLens2.IsTouching)
+        // does nothing, as does the second release of one press.
+        if (_returnReleasing || (!_returnInteractable.HasFocus && !_returnPressableButtonHoloLens2.IsTouching))
             return;
+        _returnReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
         // The 245 ms wait lets the release sound play before the view changes.
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
+        _returnReleasing = false;
         // This view is hidden before DeviceRun is shown, so OnViewHide tears down the listeners
         // and restores the model first.
         HideThisView();
@@ -138,10 +145,12 @@ public class NormalRun : BaseWindow
 
     private async void OnOpenRelease()
     {
-        if (!_openInteractable.HasFocus && !_openPressableButtonHoloLens2.IsTouching)
+        if (_openReleasing || (!_openInteractable.HasFocus && !_openPressableButtonHoloLens2.IsTouching))
             return;
+        _openReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
+        _openReleasing = false;
         // The two buttons act as a pair: choosing Open marks it as confirmed and puts Close back
         // to its idle image with no confirmed mark.
         DisPlayObj(false,_openSelect);
@@ -167,10 +176,12 @@ public class NormalRun : BaseWindow
 
     private async void OnCloseRelease()
     {
-        if (!_closeInteractable.HasFocus && !_closePressableButtonHoloLens2.IsTouching)
+        if (_closeReleasing || (!_closeInteractable.HasFocus && !_closePressableButtonHoloLens2.IsTouching))
             return;
+        _closeReleasing = true;
         ListenerFrameComponent.Instance.buttonAudioSceneComponent.PlayButtonUnpressAudio();
         await UniTask.Delay(TimeSpan.FromMilliseconds(245));
+        _closeReleasing = false;
         // Mirror of the Open branch: Close is marked confirmed and Open goes back to idle.
         DisPlayObj(false,_closeSelect);
         DisPlayObj(false,_closeNoSelect);
