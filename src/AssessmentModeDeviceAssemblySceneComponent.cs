@@ -110,7 +110,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
 
         foreach (var item in deviceEntityNameList)
         {
-            GameObject deviceEntity = GetEntity<EntityItem>(item.deviceEntityName).gameObject;
+            EntityItem deviceEntity = GetEntity<EntityItem>(item.deviceEntityName);
             if (deviceEntity == null)
             {
                 Debug.LogError("未找到设备实体：" + item.deviceEntityName);

@@ -211,10 +211,8 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         // pose; nothing stays interactive until SetDeviceAssembly is called.
         foreach (var preDeviceAssemblyEntity in deviceEntityNameList)
         {
-            var entity = GetEntity<EntityItem>(preDeviceAssemblyEntity.deviceEntityName).gameObject;
+            var entity = GetEntity<EntityItem>(preDeviceAssemblyEntity.deviceEntityName);
 
-            // The null check comes after .gameObject is already read, so a missing entity may
-            // throw before the log is reached.
             if (entity == null)
             {
                 Debug.LogError("未找到设备实体：" + preDeviceAssemblyEntity.deviceEntityName);
