@@ -30,7 +30,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
     public Dictionary<int, float> assemblyScore = new Dictionary<int, float>(); //所有拆装实体的得分
     public List<Vector3> scatterPositionList = new List<Vector3>();
     public List<Vector3> scatterRotationList = new List<Vector3>();
-    private Dictionary<string, Action> onClickAcitons = new Dictionary<string, Action>(); //目标设备实体的方法
+    private Dictionary<string, Action> onClickActions = new Dictionary<string, Action>(); //目标设备实体的方法
 
     public void SetDataByEntityName()
     {
@@ -65,7 +65,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
 
             // Scatter lists are reread on every pass; they are applied only when their count
             // equals the entry count, otherwise each entry keeps its previous scatter pose.
-            scatterPositionList = ListenerFrameComponent.Instance.practiceModeDeviceAssemblySceneComponent.GetScatterPostion();
+            scatterPositionList = ListenerFrameComponent.Instance.practiceModeDeviceAssemblySceneComponent.GetScatterPosition();
 
             scatterRotationList = ListenerFrameComponent.Instance.practiceModeDeviceAssemblySceneComponent.GetScatterRotation();
 
@@ -149,12 +149,12 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         {
             var deviceName = item.deviceEntityName;
             // Kept per name so the exact delegate can be removed again when the part snaps.
-            onClickAcitons[deviceName] = () =>
+            onClickActions[deviceName] = () =>
             {
                 OnAssemblyCorrect(GetDeviceAssemblyEntity(deviceName));
             };
 
-            ((InteractableOnPressReceiver)GetEntity<Interactable>(deviceName).InteractableEvents[0].Receiver).OnRelease.AddListener(onClickAcitons[deviceName].Invoke);
+            ((InteractableOnPressReceiver)GetEntity<Interactable>(deviceName).InteractableEvents[0].Receiver).OnRelease.AddListener(onClickActions[deviceName].Invoke);
             if (string.IsNullOrEmpty(deviceName))
             {
                 Debug.LogError("未找到设备实体：" + deviceName);
@@ -170,7 +170,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
             DisplayEntity(false, item.targetEntity);
             // Drops the release listener of every part not snapped, so a reopened round does not
             // score a release twice.
-            if (onClickAcitons.TryGetValue(item.deviceEntityName, out Action onClick))
+            if (onClickActions.TryGetValue(item.deviceEntityName, out Action onClick))
             {
                 ((InteractableOnPressReceiver)GetEntity<Interactable>(item.deviceEntityName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(onClick.Invoke);
             }
@@ -188,7 +188,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         }
 
         string deviceName = deviceAssemblyEntity.deviceEntityName;
-        ((InteractableOnPressReceiver)GetEntity<Interactable>(deviceName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(onClickAcitons[deviceName].Invoke);
+        ((InteractableOnPressReceiver)GetEntity<Interactable>(deviceName).InteractableEvents[0].Receiver).OnRelease.RemoveListener(onClickActions[deviceName].Invoke);
 
         if (string.IsNullOrEmpty(deviceName))
         {

@@ -24,7 +24,7 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
     public List<Vector3> scatterRotationList = new List<Vector3>();
 
     [AddListenerEvent]
-    private List<Vector3> GetScatterPostion() => scatterPositionList;
+    private List<Vector3> GetScatterPosition() => scatterPositionList;
 
     [AddListenerEvent]
     private List<Vector3> GetScatterRotation() => scatterRotationList;

@@ -55,7 +55,7 @@ namespace DltFramework
 
     public class PracticeModeDeviceAssemblySceneComponentListener : ListenerEvents<PracticeModeDeviceAssemblySceneComponent>
     {
-        public List<Vector3> GetScatterPostion() => (List<Vector3>)Call();
+        public List<Vector3> GetScatterPosition() => (List<Vector3>)Call();
         public List<Vector3> GetScatterRotation() => (List<Vector3>)Call();
         public void PraModeIdle() => Call();
         public void PraModeExit() => Call();
