@@ -212,7 +212,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         //判断是否为正确的装配顺序
         int currentResolveIndex = GetDeviceAssemblyIndex(deviceAssemblyEntity.deviceEntityName);
         Debug.LogError("当前装配的是第" + currentResolveIndex + "个组件！");
-        float score1 = 0;
+        float score = 0;
         if (isDeviceAssemblyCorrect == true)
         {
             Debug.LogError("目前拆装设备的索引为：" + currentDeviceAssemblyIndex);
@@ -221,7 +221,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
             if (currentResolveIndex == currentDeviceAssemblyIndex)
             {
                 Debug.LogError(deviceName + " ---组装正确！---");
-                score1 = fullScore / deviceEntityNameList.Count;
+                score = fullScore / deviceEntityNameList.Count;
             }
             else
             {
@@ -233,12 +233,12 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         //添加各台设备拆装得分
         if (assemblyScore.ContainsKey(currentResolveIndex) == false)
         {
-            assemblyScore.Add(currentResolveIndex, score1);
+            assemblyScore.Add(currentResolveIndex, score);
         }
 
         // Overwrites the score for this index; the ContainsKey check above only covers keys
         // StartAssembly did not create.
-        assemblyScore[currentResolveIndex] = score1;
+        assemblyScore[currentResolveIndex] = score;
 
         // Counts snapped parts, correct or not, so the expected index moves on even after a
         // mistake.
