@@ -172,17 +172,17 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         // entries.
         for (int i = deviceSplitSceneComponent.deviceEntityNameList.Count - 1; i >= 0; i--)
         {
-            var preDeviceAssemblyEntity = deviceSplitSceneComponent.deviceEntityNameList[i];
+            var deviceSplitEntity = deviceSplitSceneComponent.deviceEntityNameList[i];
             // highEntityNameList is assigned the same list instance as the split entry, so a later
             // Clear in SetDataByEntityName also empties the split component's list.
             deviceEntityNameList.Add(new DeviceAssemblyEntity
             {
-                deviceEntityName = preDeviceAssemblyEntity.deviceEntityName,
-                deviceToolTipEntityName = preDeviceAssemblyEntity.deviceToolTipEntityName,
-                highEntityNameList = preDeviceAssemblyEntity.highEntityNameList,
-                targetPosition = preDeviceAssemblyEntity.defaultPosition,
-                targetRotation = preDeviceAssemblyEntity.defaultRotation,
-                targetEntity = preDeviceAssemblyEntity.deviceEntityName + "_Target",
+                deviceEntityName = deviceSplitEntity.deviceEntityName,
+                deviceToolTipEntityName = deviceSplitEntity.deviceToolTipEntityName,
+                highEntityNameList = deviceSplitEntity.highEntityNameList,
+                targetPosition = deviceSplitEntity.defaultPosition,
+                targetRotation = deviceSplitEntity.defaultRotation,
+                targetEntity = deviceSplitEntity.deviceEntityName + "_Target",
                 scatterPosition = scatterPositionList[deviceSplitSceneComponent.deviceEntityNameList.Count - 1 - i],
             });
         }
@@ -209,34 +209,34 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
     {
         // Locks every part, hides its target, outline and tooltip, then places it at its scatter
         // pose; nothing stays interactive until SetDeviceAssembly is called.
-        foreach (var preDeviceAssemblyEntity in deviceEntityNameList)
+        foreach (var deviceAssemblyEntity in deviceEntityNameList)
         {
-            var entity = GetEntity<EntityItem>(preDeviceAssemblyEntity.deviceEntityName);
+            var entity = GetEntity<EntityItem>(deviceAssemblyEntity.deviceEntityName);
 
             if (entity == null)
             {
-                Debug.LogError("未找到设备实体：" + preDeviceAssemblyEntity.deviceEntityName);
+                Debug.LogError("未找到设备实体：" + deviceAssemblyEntity.deviceEntityName);
                 continue;
             }
 
             //对应实体脚本切换
-            GetEntity<ObjectManipulator>(preDeviceAssemblyEntity.deviceEntityName).enabled = false;
-            GetEntity<BoundsControl>(preDeviceAssemblyEntity.deviceEntityName).enabled = false;
-            GetEntity<BoxCollider>(preDeviceAssemblyEntity.deviceEntityName).enabled = false;
+            GetEntity<ObjectManipulator>(deviceAssemblyEntity.deviceEntityName).enabled = false;
+            GetEntity<BoundsControl>(deviceAssemblyEntity.deviceEntityName).enabled = false;
+            GetEntity<BoxCollider>(deviceAssemblyEntity.deviceEntityName).enabled = false;
 
 
-            GetEntity<EntityItem>(preDeviceAssemblyEntity.deviceEntityName).transform.localPosition = new Vector3(1, 1, 1);
+            GetEntity<EntityItem>(deviceAssemblyEntity.deviceEntityName).transform.localPosition = new Vector3(1, 1, 1);
 
-            DisplayEntity(false, preDeviceAssemblyEntity.targetEntity);
-            for (int i = 0; i < preDeviceAssemblyEntity.highEntityNameList.Count; i++)
+            DisplayEntity(false, deviceAssemblyEntity.targetEntity);
+            for (int i = 0; i < deviceAssemblyEntity.highEntityNameList.Count; i++)
             {
-                GetEntity<MeshOutline>(preDeviceAssemblyEntity.highEntityNameList[i]).enabled = false;
+                GetEntity<MeshOutline>(deviceAssemblyEntity.highEntityNameList[i]).enabled = false;
             }
 
-            DisplayEntity(false, preDeviceAssemblyEntity.deviceToolTipEntityName);
+            DisplayEntity(false, deviceAssemblyEntity.deviceToolTipEntityName);
 
-            entity.transform.localPosition = preDeviceAssemblyEntity.scatterPosition;
-            entity.transform.localRotation = Quaternion.Euler(preDeviceAssemblyEntity.scatterRotation);
+            entity.transform.localPosition = deviceAssemblyEntity.scatterPosition;
+            entity.transform.localRotation = Quaternion.Euler(deviceAssemblyEntity.scatterRotation);
         }
 
         Debug.Log("分散完毕");
@@ -275,10 +275,10 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
 
         // Hides every target, not only the current one, so ending mid-sequence leaves no target
         // visible.
-        foreach (var preDeviceAssembly in deviceEntityNameList)
+        foreach (var deviceAssemblyEntity in deviceEntityNameList)
         {
             //取消目标显示
-            DisplayEntity(false, preDeviceAssembly.targetEntity);
+            DisplayEntity(false, deviceAssemblyEntity.targetEntity);
         }
     }
 
