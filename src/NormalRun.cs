@@ -159,7 +159,7 @@ public class NormalRun : BaseWindow
         DisPlayObj(false,_closeSelect);
         DisPlayObj(true,_closeNoSelect);
         DisPlayObj(false,_closeSure);
-        ListenerFrameComponent.Instance.normalRunSceneComponent.OpenGam();
+        ListenerFrameComponent.Instance.normalRunSceneComponent.OpenEffect();
     }
 
     private void OnCloseEnter()
@@ -189,7 +189,7 @@ public class NormalRun : BaseWindow
         DisPlayObj(false,_openSelect);
         DisPlayObj(true,_openNoSelect);
         DisPlayObj(false,_openSure);
-        ListenerFrameComponent.Instance.normalRunSceneComponent.CloseGam();
+        ListenerFrameComponent.Instance.normalRunSceneComponent.CloseEffect();
     }
 
     public override void OnViewHide()
@@ -208,7 +208,7 @@ public class NormalRun : BaseWindow
         _returnPressableButtonHoloLens2.ButtonReleased.RemoveListener(OnReturnRelease);
         MRTKButtonListener.RemoveListener(_openInteractable, _openPressableButtonHoloLens2, OnOpenEnter, OnOpenExit, OnReturnPressed, OnOpenRelease);
         MRTKButtonListener.RemoveListener(_closeInteractable, _closePressableButtonHoloLens2, OnCloseEnter, OnCloseExit, OnReturnPressed, OnCloseRelease);
-        // OnEnd turns the effects off and swaps the model back, undoing what OnInit and OpenGam
+        // OnEnd turns the effects off and swaps the model back, undoing what OnInit and OpenEffect
         // changed.
         ListenerFrameComponent.Instance.normalRunSceneComponent.OnEnd();
     }

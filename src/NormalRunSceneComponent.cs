@@ -28,16 +28,16 @@ public class NormalRunSceneComponent : SceneComponent
     }
     
     [AddListenerEvent]
-    private void OpenGam()
+    private void OpenEffect()
     {
-        // Running hides these parts and shows the effect objects, and CloseGam reverses both.
+        // Running hides these parts and shows the effect objects, and CloseEffect reverses both.
         DisplayEntity(false, "wk_js_a1","wk_jt_a_a1","wk_jt_b_a1","wk_qg_b_as_a1","wk_qg_a_as_a1");
         DisplayEntity(true,"WFSYSJ_effect_new","WFSYSJ_effect_center");
         GetEntity<LoopAnima>("EffectAniControl").enabled = true;
     }
 
     [AddListenerEvent]
-    private void CloseGam()
+    private void CloseEffect()
     {
         DisplayEntity(true, "wk_js_a1","wk_jt_a_a1","wk_jt_b_a1","wk_qg_b_as_a1","wk_qg_a_as_a1");
         GetEntity<LoopAnima>("EffectAniControl").enabled = false;
@@ -47,9 +47,9 @@ public class NormalRunSceneComponent : SceneComponent
     [AddListenerEvent]
     private void OnEnd()
     {
-        // Calling CloseGam first restores the parts and stops the effect even if the user left
+        // Calling CloseEffect first restores the parts and stops the effect even if the user left
         // while running.
-        CloseGam();
+        CloseEffect();
         
         DisplayEntity(true,"TypeOfModelB");
         DisplayEntity(false,"TypeOfModelA");

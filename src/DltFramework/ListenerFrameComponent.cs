@@ -67,8 +67,8 @@ namespace DltFramework
     public class NormalRunSceneComponentListener : ListenerEvents<NormalRunSceneComponent>
     {
         public void OnInit() => Call();
-        public void OpenGam() => Call();
-        public void CloseGam() => Call();
+        public void OpenEffect() => Call();
+        public void CloseEffect() => Call();
         public void OnEnd() => Call();
     }
 
