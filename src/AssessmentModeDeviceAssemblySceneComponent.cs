@@ -123,7 +123,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
 
             // Parts are first moved to (1,1,1) and then tweened out to their scatter pose over 0.5
             // s.
-            GetEntity<EntityItem>(item.deviceEntityName).transform.localPosition = new Vector3(1, 1, 1);
+            GetEntity<EntityItem>(item.deviceEntityName).transform.localPosition = Vector3.one;
 
             DisplayEntity(true, item.targetEntity);
 

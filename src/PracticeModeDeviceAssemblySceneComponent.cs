@@ -225,7 +225,7 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
             GetEntity<BoxCollider>(deviceAssemblyEntity.deviceEntityName).enabled = false;
 
 
-            GetEntity<EntityItem>(deviceAssemblyEntity.deviceEntityName).transform.localPosition = new Vector3(1, 1, 1);
+            GetEntity<EntityItem>(deviceAssemblyEntity.deviceEntityName).transform.localPosition = Vector3.one;
 
             DisplayEntity(false, deviceAssemblyEntity.targetEntity);
             for (int i = 0; i < deviceAssemblyEntity.highEntityNameList.Count; i++)
