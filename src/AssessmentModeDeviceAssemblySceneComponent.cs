@@ -37,8 +37,6 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
         ToolTipInitComponent toolTipInitComponent = GameObject.Find("ToolTipInitComponent").GetComponent<ToolTipInitComponent>();
         for (int i = 0; i < deviceEntityNameList.Count; i++)
         {
-            string deviceEntityName = "";
-
             if (toolTipInitComponent.deviceEntityObj.Count != 0 && string.IsNullOrEmpty(deviceEntityNameList[i].deviceEntityName))
             {
                 // Fills missing names from the tooltip objects in reverse, so entry 0 takes the
@@ -46,7 +44,7 @@ public class AssessmentModeDeviceAssemblySceneComponent : SceneComponent
                 deviceEntityNameList[i].deviceEntityName = toolTipInitComponent.deviceEntityObj[deviceEntityNameList.Count - i - 1].name;
             }
 
-            deviceEntityName = deviceEntityNameList[i].deviceEntityName;
+            string deviceEntityName = deviceEntityNameList[i].deviceEntityName;
 
             GameObject deviceEntity = GetEntity<EntityItem>(deviceEntityName).gameObject;
 

@@ -67,7 +67,6 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
         
         for (int i = 0; i < deviceEntityNameList.Count; i++)
         {
-            string nowEntityName = "";
             var entityData = deviceEntityNameList[i];
 
             // Empty names are filled from deviceEntityObj in reverse, so with 5 parts slot 0 takes
@@ -78,7 +77,7 @@ public class PracticeModeDeviceAssemblySceneComponent : SceneComponent
             }
 
 
-            nowEntityName = entityData.deviceEntityName;
+            string nowEntityName = entityData.deviceEntityName;
 
             var entity = GetEntity<EntityItem>(nowEntityName).gameObject;
 
